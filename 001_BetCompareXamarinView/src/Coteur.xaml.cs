@@ -1,0 +1,29 @@
+using System;
+
+using BetCompare.ViewModel;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BetCompareXamarin.View
+{
+    public partial class Coteur : ContentPage
+    {
+        public Coteur()
+        {
+            InitializeComponent();
+        }
+        public async void OnItemSelected(object sender, ItemTappedEventArgs args)
+        {
+            PronosticViewModel video = args.Item as PronosticViewModel;
+
+            if (video != null)
+            {
+                await video.LoadPronosticText();
+                await Navigation.PushModalAsync(new PronosticPage(video));
+
+                // Since the app is modal now, it won't push back, so we need this hack
+                list.SelectedItem = null;
+            }
+        }
+    }
+}

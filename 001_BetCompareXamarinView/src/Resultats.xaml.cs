@@ -1,0 +1,19 @@
+using BetCompare.ViewModel;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BetCompareXamarin.View
+{
+    public partial class Resultats : ContentPage
+    {
+        public Resultats()
+        {
+            InitializeComponent();
+        }
+
+        public void OnItemSelected(object sender, ItemTappedEventArgs args)
+        {
+            IMatchViewModel matche = args.Item as IMatchViewModel;
+        }
+    }
+}

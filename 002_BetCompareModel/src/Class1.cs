@@ -1,0 +1,9 @@
+namespace BetCompareModel
+{
+	/// <summary>
+	/// Empty type with no members.
+	/// </summary>
+	public class Class1
+	{
+	}
+}

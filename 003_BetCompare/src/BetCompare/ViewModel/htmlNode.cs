@@ -1,0 +1,9 @@
+namespace BetCompare.ViewModel
+{
+	/// <summary>
+	/// Empty class with no members.
+	/// </summary>
+	class htmlNode
+	{
+	}
+}

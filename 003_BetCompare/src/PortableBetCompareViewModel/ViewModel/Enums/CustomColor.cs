@@ -1,0 +1,11 @@
+namespace PortableBetCompareViewModel.ViewModel.Enums
+{
+    /// <summary>
+    /// Bold is member zero, so an unset field of this type reads as Bold rather than Normal.
+    /// </summary>
+    public enum CustomColor
+    {
+        Red,
+        Black
+    }
+}
