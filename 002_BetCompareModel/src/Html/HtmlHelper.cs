@@ -6,7 +6,7 @@ namespace BetCompareModel.Html
 	using System.Threading.Tasks;
 	using HtmlAgilityPack;
 
-	public class HtmlHelper
+	public static class HtmlHelper
 	{
 		public static string _responseBody;
 		public static IAsyncResult _asyncResult;
@@ -115,7 +115,7 @@ namespace BetCompareModel.Html
 			return null;
 		}
 
-		public static List<HtmlNode> FindSubElementsWithAttribute(HtmlDocument doc, string elementTypeName, string attributeName,
+		public static List<HtmlNode> FindSubElementsWithAttribute(this HtmlDocument doc, string elementTypeName, string attributeName,
 		                                                          string attributeValue)
 		{
 			HtmlNode node = doc.DocumentNode;
@@ -131,7 +131,7 @@ namespace BetCompareModel.Html
 		/// Attribute comparison is exact and case-sensitive, so a class list such as "sportdiv
 		/// active" does not match "sportdiv".
 		/// </summary>
-		public static List<HtmlNode> FindSubElementsWithAttribute(HtmlNode node, string elementTypeName, string attributeName,
+		public static List<HtmlNode> FindSubElementsWithAttribute(this HtmlNode node, string elementTypeName, string attributeName,
 		                                                          string attributeValue)
 		{
 			var nodesWithAttribute = node.Descendants(elementTypeName)
@@ -144,7 +144,7 @@ namespace BetCompareModel.Html
 		/// <summary>
 		/// Trims before decoding, so whitespace produced by entities such as &amp;nbsp; is kept.
 		/// </summary>
-		public static string ConvertToText(string text){
+		public static string ConvertToText(this string text){
 			return System.Net.WebUtility.HtmlDecode(text.Trim());
 		}
 	}

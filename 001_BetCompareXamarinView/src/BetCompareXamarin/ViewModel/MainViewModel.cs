@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using BetCompare.ViewModel;
+using PortableClassMVVMFramework.Helper;
 
 namespace BetCompareXamarin.ViewModel
 {

@@ -1,4 +1,3 @@
-using BetCompare.Model.Properties;
 using HtmlAgilityPack;
 using Zenbetia.MvvmFramework;
 using System;

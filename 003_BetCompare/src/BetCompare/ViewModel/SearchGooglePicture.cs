@@ -215,6 +215,15 @@ namespace BetCompare.ViewModel
 
             return igr;
         }
+
+        /// <summary>
+        /// This device's IPv4 address as text, for the search's userip parameter.
+        /// </summary>
+        private static string GetUserIP()
+        {
+            return Dns.GetHostAddresses(Dns.GetHostName())
+                .FirstOrDefault(address => address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)?.ToString();
+        }
     }
 
 }
