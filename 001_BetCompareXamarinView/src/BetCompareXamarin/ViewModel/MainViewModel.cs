@@ -273,12 +273,10 @@ namespace BetCompareXamarin.ViewModel
 				LoadCoteur().ContinueWith(t => IsBusyCoteur = false);
 				LoadSos().ContinueWith(t => IsBusySOS = false);
 				LoadCoteurMatchsGroup().ContinueWith(t => IsBusyCotes = false);
-				// No direct-odds load runs in this sequence, so its busy flag is cleared at once
-				// rather than in a continuation.
-				IsBusyCotesDirect = false;
+				LoadCotesDirectGroup().ContinueWith(t => IsBusyCotesDirect = false);
 				LoadResultatsFoot().ContinueWith(t => IsBusyResultats = false);
 				// Only the videos load is awaited here. IsDataLoaded can therefore become true
-				// while the RMC, Coteur, SOS, odds and results loads are still running.
+				// while the RMC, Coteur, SOS, odds, live odds and results loads are still running.
 				await LoadBuzzVideos().ContinueWith(t => IsBusyVideos = false);
 
 				IsDataLoaded = true;
@@ -381,7 +379,7 @@ namespace BetCompareXamarin.ViewModel
 		private async Task LoadCotesDirectGroup()
 		{
 			ObservableCollection<GroupViewModel<IMatchViewModel>> groups = await _cotesDirectsReader.GetMatchsGroup();
-			if (CotesDirectGroup != null)
+			if (groups != null)
 			{
 				CotesDirectGroup.Clear();
 				foreach (GroupViewModel<IMatchViewModel> group in groups)
@@ -394,7 +392,7 @@ namespace BetCompareXamarin.ViewModel
 		{
 			MatchsDuJourReader resultatsReader = new MatchsDuJourReader();
 			GroupCollectionViewModel<MatchViewModel> groups = await resultatsReader.GetMatchsGroup();
-			if (ResultatMatchsGroup != null)
+			if (groups != null)
 			{
 				ResultatMatchsGroup.Groups.Clear();
 				foreach (GroupViewModel<MatchViewModel> group in groups.Groups)
