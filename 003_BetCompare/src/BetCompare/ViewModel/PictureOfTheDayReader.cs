@@ -40,16 +40,14 @@ namespace BetCompare.ViewModel
             if (_images != null)
             {
                 var count = _images.Count;
-                // Wraps the rotating index over count - 1 images, so the last image is never shown
-                // by this path. Throws DivideByZeroException when exactly one image was found.
-                int i = index % (count - 1);
+                // Wraps the rotating index over the count images.
+                int i = index % count;
                 if (index < 0)
                 {
                     // A negative index is shifted by count before wrapping. For example, with
-                    // count 10 and index -2, reverseIndex = 8 and i = 8 % 9 = 8. An index below
-                    // -count still gives a negative i.
-                    int reverseIndex = count + index;
-                    i = reverseIndex % (count - 1);
+                    // count 10 and index -2, reverseIndex = 8 and i = 8 % 10 = 8.
+                    int reverseIndex = count + index % count;
+                    i = reverseIndex % count;
                 }
                 var url = _images[i].Attributes["src"].Value;
                 return url;
