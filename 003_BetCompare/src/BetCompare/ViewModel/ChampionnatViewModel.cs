@@ -255,14 +255,14 @@ namespace BetCompare.ViewModel
             // twice the match count because nodes come in pairs.
             this.MatchsCount = gameList.Count;
 
-            // The loop steps by two: the body's own increment plus the for increment. In the team
-            // case AddMatch1ou2Equipes reads entries i and i+1 as one pair, so with 6 anchors it
+            // In the team case the loop steps by two: the body's own increment plus the for
+            // increment. AddMatch1ou2Equipes reads entries i and i+1 as one pair, so with 6 anchors it
             // handles pairs (0,1), (2,3), (4,5). With an odd count, the last pass reads past the
-            // end of the list.
+            // end of the list. A single participant event reads one runner a pass.
             for (int i = 0; i < gameList.Count; i++)
             {
                 this.AddMatch(gameList, i);
-                i++;
+                if (!IsOneParticipantEvent) i++;
             }
 
             this.OnPropertyChanged("MatchsGroup");
