@@ -25,10 +25,9 @@ class Program
         int port = int.Parse(args[0]);
         _folder = args.Length > 2 ? args[2] : Path.Combine("stubs", "sites");
         _ca = CreateCertificate("WebSites stand-in CA", null);
-        File.WriteAllText(args[1], _ca.ExportCertificatePem());
-
         var listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
+        File.WriteAllText(args[1], _ca.ExportCertificatePem());
         Console.WriteLine($"WebSites: serving {_folder} on 127.0.0.1:{port}");
         while (true)
         {
