@@ -24,10 +24,10 @@ class Program
     {
         int port = int.Parse(args[0]);
         _folder = args.Length > 2 ? args[2] : Path.Combine("stubs", "sites");
-        _ca = CreateCertificate("WebSites stand-in CA", null);
+        _ca = CreateCertificate($"WebSites stand-in CA {port}", null);
         var listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
-        File.WriteAllText(args[1], _ca.ExportCertificatePem());
+        File.WriteAllText(args[1], _ca.ExportCertificatePem() + "\n");
         Console.WriteLine($"WebSites: serving {_folder} on 127.0.0.1:{port}");
         while (true)
         {
