@@ -1,0 +1,42 @@
+using System.Net;
+using Xunit;
+
+// The tests that switch to the empty stand-in change the process-wide proxy, so none run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BetCompare.Tests
+{
+    /// <summary>
+    /// The sites' stand-ins that stubs/with-sites.sh starts: the proxy settings point at the one
+    /// serving stubs/sites; Empty switches the readers to the one serving an empty folder.
+    /// </summary>
+    static class Sites
+    {
+        public const string Connexion = "Connexion Impossible, vérifiez votre connexion internet. Si le problème persiste, veuillez contacter le support";
+
+        /// <summary>Runs body with the readers pointed at the stand-in that serves an empty folder.</summary>
+        public static void Empty(Action body)
+        {
+            var proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy(Environment.GetEnvironmentVariable("SITES_EMPTY_PROXY"));
+            try
+            {
+                body();
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+            }
+        }
+
+        public static void WaitUntil(Func<bool> done)
+        {
+            var end = DateTime.Now.AddSeconds(60);
+            while (!done())
+            {
+                Assert.True(DateTime.Now < end, "timed out");
+                Thread.Sleep(20);
+            }
+        }
+    }
+}
