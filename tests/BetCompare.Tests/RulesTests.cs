@@ -191,9 +191,11 @@ namespace BetCompare.Tests
         public void HtmlHelperMatchesWholeAttributesAndConvertsText()
         {
             var doc = new HtmlDocument();
-            doc.LoadHtml("<div class='sportdiv'>a</div><div class='sportdiv active'>b</div><p><b>x</b></p><i title='t'>y</i>");
+            doc.LoadHtml("<div class='sportdiv'>a</div><div class='sportdiv active'>b</div><p><b title='t'>x</b></p><i title='t'>y</i>");
             Assert.Equal("a", doc.FindSubElementsWithAttribute("div", "class", "sportdiv").Single().InnerText);
             Assert.Equal("y", HtmlHelper.FindNextSiblingWithAttribute(doc.DocumentNode.FirstChild, "i", "title", "t").InnerText);
+            Assert.Equal("x", HtmlHelper.FindNextSiblingWithAttribute(doc.DocumentNode.FirstChild, "b", "title", "t").InnerText);
+            Assert.Equal("x", HtmlHelper.FindNextElement(doc.DocumentNode.FirstChild, "b").InnerText);
             Assert.Equal("a", HtmlHelper.FindPreviousSiblingWithAttribute(doc.DocumentNode.LastChild, "div", "class", "sportdiv").InnerText);
             Assert.Equal("Lyon & Nice", "  Lyon &amp; Nice ".ConvertToText());
         }

@@ -20,15 +20,17 @@ namespace BetCompareModel.Html
 			_responseBody = string.Empty;
 			try
 			{
-				var response =
+				using (var response =
 				    await Task<System.Net.WebResponse>.Factory.FromAsync(
-				        webRequest.BeginGetResponse, webRequest.EndGetResponse, null);
-				var stream = response.GetResponseStream();
-				var sr = new System.IO.StreamReader(stream);
-				var webpageAsString = await sr.ReadToEndAsync();
-				var doc = new HtmlAgilityPack.HtmlDocument();
-				doc.LoadHtml(webpageAsString);
-				return doc;
+				        webRequest.BeginGetResponse, webRequest.EndGetResponse, null))
+				using (var stream = response.GetResponseStream())
+				using (var sr = new System.IO.StreamReader(stream))
+				{
+					var webpageAsString = await sr.ReadToEndAsync();
+					var doc = new HtmlAgilityPack.HtmlDocument();
+					doc.LoadHtml(webpageAsString);
+					return doc;
+				}
 			}
 			catch (Exception exc)
 			{
@@ -73,9 +75,8 @@ namespace BetCompareModel.Html
 		}
 
 		/// <summary>
-		/// Depth-first: each later sibling is tested before its own subtree, and descending
-		/// restarts from the child's siblings, so a match inside an earlier sibling wins over a
-		/// later sibling.
+		/// Depth-first: each later sibling is tested before its own subtree, in document order, so a
+		/// match inside an earlier sibling wins over a later sibling.
 		/// </summary>
 		public static HtmlNode FindNextSiblingWithAttribute(HtmlNode node, string elementTypeName, string attributeName, string attributeValue)
 		{
@@ -86,7 +87,8 @@ namespace BetCompareModel.Html
 					return node;
 				if (node.FirstChild != null)
 				{
-					var childNode = FindNextSiblingWithAttribute(node.FirstChild, elementTypeName, attributeName, attributeValue);
+					var childNode = node.Descendants().FirstOrDefault(n => n.Name == elementTypeName && n.Attributes != null &&
+					    n.Attributes[attributeName] != null && n.Attributes[attributeName].Value == attributeValue);
 					if (childNode != null)
 						return childNode;
 				}
@@ -106,7 +108,7 @@ namespace BetCompareModel.Html
 					return node;
 				if (node.FirstChild != null)
 				{
-					var childNode = FindNextElement(node.FirstChild, elementTypeName);
+					var childNode = node.Descendants().FirstOrDefault(n => n.Name == elementTypeName && n.Attributes != null);
 					if (childNode != null)
 						return childNode;
 				}
