@@ -75,6 +75,7 @@ namespace BetCompare.Tests
                 search.Results.Select(r => r.ImageUrl));
             var coach = search.Results[1];
             Assert.Equal((640, 480, 51200, "http://images.example.org/tb/zidane-coach.jpg"), (coach.ImageWidth, coach.ImageHeight, coach.ImageSize, coach.ThumbnailUrl));
+            Assert.Equal(40, (await SearchGooglePicture.SearchImages("foule", 0, 40, false)).Results.Count);
         }
     }
 }

@@ -129,9 +129,9 @@ namespace BetCompare.ViewModel
                 regex = new Regex("\"width\":\"(.*?)\",\"height\":\"(.*?)\"");
                 matchCollection = regex.Matches(content);
                 // Size matches are assigned starting at the first result added from this page. The
-                // lists are kept in step purely by match order, and extra matches overrun Results.
+                // lists are kept in step purely by match order, and extra matches are ignored.
                 int index = igr.Results.Count - resultsInPage;
-                foreach (Match match in matchCollection)
+                foreach (Match match in matchCollection.Cast<Match>().Take(resultsInPage))
                 {
                     igr.Results[index].ImageWidth = Int32.Parse(match.Groups[1].Value);
                     igr.Results[index].ImageHeight = Int32.Parse(match.Groups[2].Value);
@@ -142,7 +142,7 @@ namespace BetCompare.ViewModel
                 regex = new Regex("\"imageSize\":\"(.*?)\"");
                 matchCollection = regex.Matches(content);
                 index = igr.Results.Count - resultsInPage;
-                foreach (Match match in matchCollection)
+                foreach (Match match in matchCollection.Cast<Match>().Take(resultsInPage))
                 {
                     igr.Results[index].ImageSize = Int32.Parse(match.Groups[1].Value);
                     index++;
@@ -152,7 +152,7 @@ namespace BetCompare.ViewModel
                 regex = new Regex("\"tbUrl\":\"(.*?)\"},\"width\":\"(.*?)\",\"height\":\"(.*?)\"");
                 matchCollection = regex.Matches(content);
                 index = igr.Results.Count - resultsInPage;
-                foreach (Match match in matchCollection)
+                foreach (Match match in matchCollection.Cast<Match>().Take(resultsInPage))
                 {
                     igr.Results[index].ThumbnailUrl = match.Groups[1].Value;
                     igr.Results[index].ThumbnailWidth = Int32.Parse(match.Groups[2].Value);
@@ -199,10 +199,9 @@ namespace BetCompare.ViewModel
                         }
                         else
                         {
-                            // Only this page's count is subtracted from the total requested, not
-                            // the running total, so another page follows whenever one page falls
-                            // short of the request.
-                            resultsRemaining = resultsRequested - resultsInPage;
+                            // The results gathered so far are subtracted from the total requested,
+                            // so another page follows only while they fall short of the request.
+                            resultsRemaining = resultsRequested - igr.Results.Count;
                         }
                         break;
                     default:
