@@ -81,7 +81,7 @@ namespace BetCompare.Tests
         [Fact]
         public void CotesGroupTheMatchesByCompetitionWithOddsTipAndFdjId()
         {
-            Assert.Equal(new[] { "Ligue 1:Lyon - Nice,Lille - Lens", "ATP Paris:Nadal - Federer" }, Groups(_main.CoteurMatchsGroup));
+            Assert.Equal(new[] { "Ligue 1:Lyon - Nice,Lille - Saint-Etienne", "ATP Paris:Nadal - Federer" }, Groups(_main.CoteurMatchsGroup));
             var lyon = (MatchViewModel)_main.CoteurMatchsGroup[0].Children[0];
             Assert.Equal(("21:00", "football", "8123", "1"), (lyon.Time, lyon.SportName, lyon.IDFDJ, lyon.Prono));
             Assert.Equal((2.1, 3.3, 3.6), (lyon.BestCoteDomicileValue, lyon.BestCoteNulValue, lyon.BestCoteExterieurValue));
@@ -93,7 +93,7 @@ namespace BetCompare.Tests
         public void DirectGroupsTheLiveMatchesAndItsLoadEnds()
         {
             Assert.False(_main.IsBusyCotesDirect);
-            Assert.Equal(new[] { "Liga:Real - Barca", "Serie A:Milan - Inter", "NBA:Lakers - Celtics" }, Groups(_main.CotesDirectGroup));
+            Assert.Equal(new[] { "Liga:Real - Barca", "Serie A:Milan - Chievo-Verona", "NBA:Lakers - Celtics" }, Groups(_main.CotesDirectGroup));
             var real = (MatchViewModel)_main.CotesDirectGroup[0].Children[0];
             Assert.Equal(("1 - 0", "20:00", "9201", "1"), (real.Date, real.Time, real.IDFDJ, real.Prono));
         }

@@ -9,7 +9,7 @@
 <span class="prono"> <img src="http://www.coteur.com/images/parions-sport/20x16x1.gif.pagespeed.ic.h98fKebbXq.png"/></span>
 </div>
 <span class="sport">football</span><span class="fdj">9201</span>
-<span class="heure">20:45</span><div class="match"><img src="http://www.coteur.com/images/sport/xicone_football.png.pagespeed.ic.sOVrTPaqNt.png"/><span title="Serie A"><a class="renc">Milan - Inter</a></span></div>
+<span class="heure">20:45</span><div class="match"><img src="http://www.coteur.com/images/sport/xicone_football.png.pagespeed.ic.sOVrTPaqNt.png"/><span title="Serie A"><a class="renc">Milan - Chievo-Verona</a></span></div>
 <span class="ligne">0 - 0</span>
 <div class="cotes">
 <span class="c1"> <a title="Cliquez pour plus de détails">2.90</a></span>

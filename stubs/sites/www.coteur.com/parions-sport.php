@@ -9,7 +9,7 @@
 <span class="prono"> <img src="http://www.coteur.com/images/parions-sport/20x16x1.gif.pagespeed.ic.h98fKebbXq.png"/></span>
 </div>
 <span class="sport">football</span><span class="fdj">8123</span>
-<span class="heure">21:00</span><div class="match"><img src="http://www.coteur.com/images/sport/xicone_football.png.pagespeed.ic.sOVrTPaqNt.png"/><span title="Ligue 1"><a class="renc">Lille - Lens</a></span></div>
+<span class="heure">21:00</span><div class="match"><img src="http://www.coteur.com/images/sport/xicone_football.png.pagespeed.ic.sOVrTPaqNt.png"/><span title="Ligue 1"><a class="renc">Lille - Saint-Etienne</a></span></div>
 <span class="ligne">20/12/2030</span>
 <div class="cotes">
 <span class="c1"> <a title="Cliquez pour plus de détails">2.40</a></span>

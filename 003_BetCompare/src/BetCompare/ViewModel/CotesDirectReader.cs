@@ -113,10 +113,10 @@ namespace BetCompare.ViewModel
                     }
 
                     string matchName = HtmlHelper.ConvertToText(cote.InnerText).Trim();
-                    // The anchor text is split on the first hyphen, so a team name containing a
-                    // hyphen is cut short and a missing hyphen throws on index 1.
-                    string domicileName = matchNameHtmlNode.InnerHtml.Split('-')[0].Trim();
-                    string exterieureName = matchNameHtmlNode.InnerHtml.Split('-')[1].Trim();
+                    // The anchor text is split on " - ", so a team name may contain a hyphen, and
+                    // a missing separator throws on index 1.
+                    string domicileName = matchNameHtmlNode.InnerHtml.Split(new[] { " - " }, StringSplitOptions.None)[0].Trim();
+                    string exterieureName = matchNameHtmlNode.InnerHtml.Split(new[] { " - " }, StringSplitOptions.None)[1].Trim();
                     var hour = HtmlHelper.ConvertToText(matchNameHtmlNode.ParentNode.ParentNode.PreviousSibling.InnerText).Trim();
                     var srcImage = matchNameHtmlNode.ParentNode.ParentNode.FirstChild.Attributes["src"].Value;
                     // The sport name is whatever is left of the icon URL after stripping the known

@@ -134,10 +134,10 @@ namespace BetCompare.ViewModel
 
 
 					string teamAwayScore = HtmlHelper.ConvertToText(nodlineCote.InnerText).Trim();
-					// Splits on the first '-': "Lyon - Nice" gives "Lyon" and "Nice". A team name
-					// that contains '-' is cut at that point.
-					string teamHomeName = htmlNode.InnerHtml.Split('-')[0].Trim();
-					string teamAwayName = htmlNode.InnerHtml.Split('-')[1].Trim();
+					// Splits on " - ": "Lyon - Nice" gives "Lyon" and "Nice", and a team name may
+					// itself contain '-'.
+					string teamHomeName = htmlNode.InnerHtml.Split(new[] { " - " }, StringSplitOptions.None)[0].Trim();
+					string teamAwayName = htmlNode.InnerHtml.Split(new[] { " - " }, StringSplitOptions.None)[1].Trim();
 					string time = HtmlHelper.ConvertToText(htmlNode.ParentNode.ParentNode.PreviousSibling.InnerText).Trim();
 					var logoUrl = htmlNode.ParentNode.ParentNode.FirstChild.Attributes["src"].Value;
 					// Removes the fixed prefix and suffix of the icon URL, leaving only the sport
