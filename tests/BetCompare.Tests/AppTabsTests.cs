@@ -45,6 +45,7 @@ namespace BetCompare.Tests
             Assert.Equal(new[] { "PSG - OM :le Classique", "Real - Barça : un Clasico ouvert", "Lakers - Celtics" }, _main.RmcPronos.Select(p => p.Titre));
             var psg = _main.RmcPronos[0];
             Assert.Equal(("Ligue 1", "1.65", "http://rmcsport.bfmtv.com/paris-sportifs/img/psg-om.jpg"), (psg.Surtitre, psg.Cote, psg.UrlImage));
+            Assert.Null(_main.RmcPronos[2].UrlImage);
             Assert.Equal("<p>Le PSG gagne à domicile.</p><a></a>", psg.Pronostic);
             Assert.Equal("Le PSG gagne à domicile.", psg.PronosticAsText);
         }

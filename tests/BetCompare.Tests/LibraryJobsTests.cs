@@ -14,7 +14,7 @@ namespace BetCompare.Tests
             Assert.Equal((" Lyon", "1.85", "20/12/2030 21:00"), (lyon.Pronostic, lyon.Cote, lyon.Date));
             Assert.Equal(("http://www.kjamespronos.fr/logos/lyon.png", "http://www.kjamespronos.fr/logos/nice.png"), (lyon.EquipeDomicile.UrlLogo, lyon.EquipeExterieure.UrlLogo));
             Assert.Equal("http://www.kjamespronos.fr/images/gagne.png", lyon.ResultatImage);
-            Assert.Equal("", tips[1].ResultatImage);
+            Assert.Equal(("", ""), (tips[1].ResultatImage, tips[2].ResultatImage));
         }
 
         [Fact]

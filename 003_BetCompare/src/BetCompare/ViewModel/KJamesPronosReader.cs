@@ -97,7 +97,7 @@ namespace BetCompare.ViewModel
             // access throws and FillSports turns that into ErrorMessage.
             HtmlNode resultatNode = node.NextSibling.NextSibling;
             if (resultatNode.Name == "p")
-                return HtmlHelper.FindSubElements(resultatNode, "img").FirstOrDefault().GetAttributeValue("src", "");
+                return HtmlHelper.FindSubElements(resultatNode, "img").FirstOrDefault()?.GetAttributeValue("src", "") ?? string.Empty;
             return string.Empty;
         }
 

@@ -137,9 +137,13 @@ namespace BetCompare.ViewModel
 
         private static string GetImage(HtmlNode nodeProno)
         {
-            // Throws when the article has no img element. FillPronos catches it, so that one
-            // article makes the whole read return null.
-            return "http://rmcsport.bfmtv.com/paris-sportifs/" + HtmlHelper.ConvertToText(HtmlHelper.FindSubElements(nodeProno, "img").FirstOrDefault().GetAttributeValue("src", ""));
+            // An article without an img element has no image.
+            var node = HtmlHelper.FindSubElements(nodeProno, "img").FirstOrDefault();
+            if (node != null)
+            {
+                return "http://rmcsport.bfmtv.com/paris-sportifs/" + HtmlHelper.ConvertToText(node.GetAttributeValue("src", ""));
+            }
+            return null;
         }
 
         private static string GetProno(HtmlNode nodeProno)
