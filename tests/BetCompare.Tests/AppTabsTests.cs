@@ -134,6 +134,11 @@ namespace BetCompare.Tests
             Assert.Equal(pictures + "chute-velo.jpg", main.PictureOfTheDay);
             main.PreviousPictureCommand.Execute(null);
             Assert.Equal(pictures + "arbitre-glisse.jpg", main.PictureOfTheDay);
+            var reader = new PictureOfTheDayReader();
+            reader.GetPictureOfTheDayUrl().Wait();
+            reader.GetPreviousPictureOfTheDayUrl();
+            reader.GetPreviousPictureOfTheDayUrl();
+            Assert.Equal(pictures + "arbitre-glisse.jpg", reader.GetPictureOfTheDayUrl().Result);
             Assert.Equal(3, main.RmcPronos.Count);
         }
 

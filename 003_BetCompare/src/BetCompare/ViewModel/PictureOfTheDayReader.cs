@@ -37,7 +37,7 @@ namespace BetCompare.ViewModel
 
         private string GetImageUrl()
         {
-            if (_images != null)
+            if (_images != null && _images.Count > 0)
             {
                 var count = _images.Count;
                 // Wraps the rotating index over the count images.
@@ -92,7 +92,7 @@ namespace BetCompare.ViewModel
             if (count > 0)
             {
                 // Starts at index, which is initially 1, so the second image is shown first.
-                var url2 = _images[(index) % count].Attributes["src"].Value;
+                var url2 = GetImageUrl();
                 return url2;
             }
             return string.Empty;
