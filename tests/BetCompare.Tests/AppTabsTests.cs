@@ -11,8 +11,7 @@ namespace BetCompare.Tests
 
         public LoadedApp()
         {
-            Main.LoadAndroidData();
-            Sites.WaitUntil(() => Idle(Main));
+            Sites.OnMainLoop(Main.LoadAndroidData, () => Idle(Main));
         }
 
         public static bool Idle(MainViewModel main) =>
@@ -172,12 +171,11 @@ namespace BetCompare.Tests
             var main = new MainViewModel();
             var live = new GroupViewModel<IMatchViewModel>("Liga");
             main.CotesDirectGroup.Add(live);
-            Sites.Empty(() =>
-            {
-                main.LoadAndroidData();
-                Sites.WaitUntil(() => LoadedApp.Idle(main));
-            });
+            var threads = new List<int>();
+            main.PropertyChanged += (sender, e) => threads.Add(Environment.CurrentManagedThreadId);
+            Sites.Empty(() => Sites.OnMainLoop(main.LoadAndroidData, () => LoadedApp.Idle(main)));
             Assert.Same(live, Assert.Single(main.CotesDirectGroup));
+            Assert.All(threads, thread => Assert.Equal(Environment.CurrentManagedThreadId, thread));
         }
     }
 }

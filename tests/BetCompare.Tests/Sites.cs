@@ -29,6 +29,29 @@ namespace BetCompare.Tests
             }
         }
 
+        /// <summary>Starts start on this thread as the phone's main loop, and runs the work posted back to it until done.</summary>
+        public static void OnMainLoop(Action start, Func<bool> done)
+        {
+            var loop = new MainLoop();
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(loop);
+            try
+            {
+                start();
+                WaitUntil(() => { while (loop.Queue.TryTake(out var work)) work(); return done(); });
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+        }
+
+        class MainLoop : SynchronizationContext
+        {
+            public readonly System.Collections.Concurrent.BlockingCollection<Action> Queue = new();
+            public override void Post(SendOrPostCallback callback, object state) => Queue.Add(() => callback(state));
+        }
+
         public static void WaitUntil(Func<bool> done)
         {
             var end = DateTime.Now.AddSeconds(60);

@@ -269,15 +269,15 @@ namespace BetCompareXamarin.ViewModel
 				// Only the affiches load is awaited before these start, so the remaining loads run
 				// concurrently. Each continuation clears its busy flag whether the load finished
 				// normally or faulted.
-				LoadRMC().ContinueWith(t => IsBusyRMC = false);
-				LoadCoteur().ContinueWith(t => IsBusyCoteur = false);
-				LoadSos().ContinueWith(t => IsBusySOS = false);
-				LoadCoteurMatchsGroup().ContinueWith(t => IsBusyCotes = false);
-				LoadCotesDirectGroup().ContinueWith(t => IsBusyCotesDirect = false);
-				LoadResultatsFoot().ContinueWith(t => IsBusyResultats = false);
+				LoadRMC().ContinueWith(t => IsBusyRMC = false, TaskScheduler.FromCurrentSynchronizationContext());
+				LoadCoteur().ContinueWith(t => IsBusyCoteur = false, TaskScheduler.FromCurrentSynchronizationContext());
+				LoadSos().ContinueWith(t => IsBusySOS = false, TaskScheduler.FromCurrentSynchronizationContext());
+				LoadCoteurMatchsGroup().ContinueWith(t => IsBusyCotes = false, TaskScheduler.FromCurrentSynchronizationContext());
+				LoadCotesDirectGroup().ContinueWith(t => IsBusyCotesDirect = false, TaskScheduler.FromCurrentSynchronizationContext());
+				LoadResultatsFoot().ContinueWith(t => IsBusyResultats = false, TaskScheduler.FromCurrentSynchronizationContext());
 				// Only the videos load is awaited here. IsDataLoaded can therefore become true
 				// while the RMC, Coteur, SOS, odds, live odds and results loads are still running.
-				await LoadBuzzVideos().ContinueWith(t => IsBusyVideos = false);
+				await LoadBuzzVideos().ContinueWith(t => IsBusyVideos = false, TaskScheduler.FromCurrentSynchronizationContext());
 
 				IsDataLoaded = true;
 			}
