@@ -70,12 +70,14 @@ namespace BetCompare.Tests
         [Fact]
         public void SosShowsEachTipWithItsDetailPageText()
         {
-            Assert.Equal(new[] { "Lyon - Nice", "Chelsea - Arsenal", "Milan - Juventus" }, _main.SosPronos.Select(p => p.Surtitre));
+            Assert.Equal(new[] { "Lyon - Nice", "Chelsea - Arsenal", "Milan - Juventus", "Lille - Rennes" }, _main.SosPronos.Select(p => p.Surtitre));
             var lyon = _main.SosPronos[0];
             Assert.Equal(("Prono : Victoire de Lyon", "20/12/2030 - 21:00"), (lyon.Titre, lyon.Date));
             Assert.Equal("Lyon reste sur cinq victoires à domicile.\n\n   Nice peine loin de ses bases.", lyon.Pronostic);
             var withoutDetails = _main.SosPronos[2];
             Assert.Equal(("", "Juventus"), (withoutDetails.Pronostic, withoutDetails.EquipeExterieure.Name));
+            var detailsWithoutTeamLink = _main.SosPronos[3];
+            Assert.Equal(("", "Lille", "Prono : Victoire de Lille"), (detailsWithoutTeamLink.Pronostic, detailsWithoutTeamLink.EquipeDomicile.Name, detailsWithoutTeamLink.Titre));
         }
 
         [Fact]

@@ -97,8 +97,9 @@ namespace BetCompare.ViewModel
                 {
                     HtmlDocument doc = null;
                     PronosticViewModel prono = null;
-                    // Only tips whose HTML contains the "Le prono en détails" link get a detail
-                    // page download and tip text; the others keep an empty tip text.
+                    // Only tips whose HTML contains the "Le prono en détails" link and whose team
+                    // name is a link get a detail page download and tip text; the others keep an
+                    // empty tip text.
                     if (HasPronoDetails(nodeProno))
                     {
                         doc = await GetPronoDoc(nodeProno);
@@ -204,10 +205,10 @@ namespace BetCompare.ViewModel
             }
             else
             {
-                // Falls back to a font element when no link is present; if neither exists nodes2
-                // is null and reading InnerText throws.
+                // Falls back to a font element when no link is present; if neither exists the name
+                // stays null and the caller skips the tip.
                 var nodes2 = HtmlHelper.FindSubElementsWithAttribute(nodeProno, "font", "class", "fort bleu").FirstOrDefault();
-                match = nodes2.InnerText;
+                match = nodes2?.InnerText;
             }
             return match;
         }
@@ -267,7 +268,11 @@ namespace BetCompare.ViewModel
         {
             var elem = HtmlHelper.FindSubElementsWithAttribute(nodeProno, "a", "class", "fort bleu").FirstOrDefault();
             // Uses the same link that GetMatchName reads, so its href is taken as the detail page
-            // address.
+            // address; a name in a font element has no link, and then no detail page is read.
+            if (elem == null)
+            {
+                return null;
+            }
             var urlProno = elem.Attributes["href"].Value;
             var docProno = await HtmlHelper.GetHtmlDocument(urlProno);
             return docProno;
