@@ -288,9 +288,9 @@ namespace BetCompare.ViewModel
         {
             // Retrieve informations for one horse
             var infoNode = gameList[i].Ancestors("table").Last().PreviousSibling.PreviousSibling;
-            var date = infoNode.InnerText.Replace("/n", String.Empty).Trim();
-            var cheval = gameList[i].InnerText.Replace("/n", String.Empty).Trim();
-            var jockey = gameList[i].NextSibling.InnerText.Replace("/n", String.Empty).Replace("Jockey/Driver :", String.Empty).Trim();
+            var date = infoNode.InnerText.Replace("\n", String.Empty).Trim();
+            var cheval = gameList[i].InnerText.Replace("\n", String.Empty).Trim();
+            var jockey = gameList[i].NextSibling.InnerText.Replace("\n", String.Empty).Replace("Jockey/Driver :", String.Empty).Trim();
 
             var eventNumber = date;
 

@@ -330,7 +330,7 @@ namespace BetCompare.ViewModel
                 if (_cheval != value)
                 {
                     _cheval = value;
-                    OnPropertyChanged("EquipeDomicile");
+                    OnPropertyChanged("Cheval");
                 }
             }
         }
