@@ -563,7 +563,7 @@ namespace BetCompare.ViewModel
             List<HtmlNode> nodeBets = new List<HtmlNode>();
             // NextSibling is taken twice to skip the text node between rows. The loop stops at the
             // first row whose class is not "trout".
-            for (var n = nodeParent.NextSibling.NextSibling; n != null && n.Attributes["class"] != null && n.Attributes["class"].Value == "trout"; n = n.NextSibling.NextSibling)
+            for (var n = nodeParent.NextSibling.NextSibling; n != null && n.Attributes["class"] != null && n.Attributes["class"].Value == "trout"; n = n.NextSibling?.NextSibling)
             {
                 nodeBets.Add(n);
             }
