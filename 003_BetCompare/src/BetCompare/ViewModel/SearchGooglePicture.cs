@@ -92,7 +92,7 @@ namespace BetCompare.ViewModel
                 //perform the request
                 string uri =
                     String.Format("https://ajax.googleapis.com/ajax/services/search/images?v=1.0&q={0}&start={1}&userip={2}&rsz={3}&safe={4}&imgtype={5}&filter={6}&imgsz={7}",
-                    query,                  //search term
+                    Uri.EscapeDataString(query), //search term
                     currentPosition,        //start position
                     GetUserIP(),            //IP of user
                     RESULTS_PER_QUERY,      //no of results to return
@@ -104,9 +104,9 @@ namespace BetCompare.ViewModel
 
                 //call the search service
                 WebRequest request = HttpWebRequest.Create(uri);
-                WebResponse response = await request.GetResponseAsync();
-                Stream stream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(stream);
+                using WebResponse response = await request.GetResponseAsync();
+                using Stream stream = response.GetResponseStream();
+                using StreamReader reader = new StreamReader(stream);
 
                 //get the response
                 string content = await reader.ReadToEndAsync();
