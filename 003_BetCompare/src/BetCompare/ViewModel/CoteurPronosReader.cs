@@ -336,8 +336,8 @@ namespace BetCompare.ViewModel
 					newProno.Cote = cote;
 					newProno.Surtitre = newProno.Match.Trim();
 
-					// Throws when the match name has no " - ". The catch below then returns the
-					// tips gathered so far.
+					// Throws when the match name has no " - ". The catch below then sets
+					// ErrorMessage and returns the tips gathered so far.
 					FillInfosForEquipes(matchName, newProno);
 					FillTitresForProno(newProno, htmlNode);
 					await LoadTextPronosticFromOtherPage(htmlNode, newProno);
@@ -354,8 +354,9 @@ namespace BetCompare.ViewModel
 					listPronosHtml.Add(pasDePronostic);
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				ErrorMessage = "Erreur inattendue, vous pouvez contacter le support en indiquant le message suivant :" + ex.Message;
 			}
 			return listPronosHtml;
 		}
