@@ -102,18 +102,18 @@ namespace BetCompare.ViewModel
             return string.Empty;
         }
 
-        private static string GetTitre(HtmlNode nodeProno)
+        private static string GetTitre(HtmlNode nodeVideo)
         {
             // Throws when the item has no h3 or the h3 is empty; FillVideos catches this and skips
             // the item.
-            string titre = nodeProno.Descendants("h3").FirstOrDefault().FirstChild.InnerHtml.ConvertToText();
+            string titre = nodeVideo.Descendants("h3").FirstOrDefault().FirstChild.InnerHtml.ConvertToText();
             return titre;
         }
 
-        private async Task<string> GetUrl(HtmlNode nodeProno, VideoViewModel video)
+        private async Task<string> GetUrl(HtmlNode nodeVideo, VideoViewModel video)
         {
             // Follows the title link to the article page, where the player iframe sits.
-            string url = nodeProno.Descendants("h3").FirstOrDefault().FirstChild.GetAttributeValue("href", "");
+            string url = nodeVideo.Descendants("h3").FirstOrDefault().FirstChild.GetAttributeValue("href", "");
 
             HtmlDocument doc = await HtmlHelper.GetHtmlDocument(url);
 

@@ -303,10 +303,10 @@ namespace BetCompare.ViewModel
             var equipeDomicileName = matchName.Substring(0, equipeSeparatorIndex).Trim();
             // Skips 2 characters from the separator start, leaving the hyphen's trailing space to
             // Trim.
-            var equipeExdesireName = matchName.Substring(equipeSeparatorIndex + 2, matchName.Length - equipeSeparatorIndex - 2).Trim();
+            var equipeExterieureName = matchName.Substring(equipeSeparatorIndex + 2, matchName.Length - equipeSeparatorIndex - 2).Trim();
 
             prono.EquipeDomicile = new EquipeViewModel(equipeDomicileName);
-            prono.EquipeExterieure = new EquipeViewModel(equipeExdesireName);
+            prono.EquipeExterieure = new EquipeViewModel(equipeExterieureName);
 
         }
 
@@ -350,8 +350,8 @@ namespace BetCompare.ViewModel
         private static string GetMatchName(HtmlNode nodeProno)
         {
             var div = HtmlHelper.FindSubElementsWithAttribute(nodeProno, "div", "id", "LeftDiv1").FirstOrDefault();
-            var test = div.FirstChild.NextSibling.NextSibling.NextSibling.NextSibling.NextSibling.NextSibling.NextSibling.InnerText;
-            var result = HtmlHelper.ConvertToText(test.Replace("\n", "").Trim());
+            var matchName = div.FirstChild.NextSibling.NextSibling.NextSibling.NextSibling.NextSibling.NextSibling.NextSibling.InnerText;
+            var result = HtmlHelper.ConvertToText(matchName.Replace("\n", "").Trim());
             return result;
         }
 
@@ -392,17 +392,14 @@ namespace BetCompare.ViewModel
             var textVote = nodeProno.ParentNode.ParentNode;
             var anchorToVote = HtmlHelper.FindNextElement(textVote.PreviousSibling, @"a");
             var href = anchorToVote.Attributes[@"href"].Value;
-            HtmlDocument docProno = null;
             var fullpathToProno = @"http://www.coteur.com/" + href;
-            docProno = await HtmlHelper.GetHtmlDocument(fullpathToProno);
-            return docProno;
+            return await HtmlHelper.GetHtmlDocument(fullpathToProno);
         }
 
         private static string GetCote(HtmlNode nodeProno)
         {
             var node = HtmlHelper.FindSubElementsWithAttribute(nodeProno, "p", "class", "cote").FirstOrDefault();
-            var detail = node.InnerText;
-            return detail;
+            return node.InnerText;
         }
 
         private string GetDate(HtmlNode nodeProno)

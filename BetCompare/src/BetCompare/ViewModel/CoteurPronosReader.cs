@@ -111,7 +111,7 @@ namespace BetCompare.ViewModel
 
 		private ObservableCollection<GroupViewModel<IMatchViewModel>> GetInternalMatchsCoteur()
 		{
-			var listMAtchs = new ObservableCollection<GroupViewModel<IMatchViewModel>>();
+			var listMatchs = new ObservableCollection<GroupViewModel<IMatchViewModel>>();
 			var htmlNodes = HtmlHelper.FindSubElementsWithAttribute(_coteurMainHtmlDocument, "a", "class", "renc");
 			// At most 30 links are read. Every match is found by walking sibling nodes from its
 			// link, so a change in the page layout breaks each row.
@@ -122,18 +122,18 @@ namespace BetCompare.ViewModel
 				// row still leaves its group in the list.
 				try
 				{
-					var nodlineCote = htmlNode.ParentNode.ParentNode.NextSibling.NextSibling;
+					var nodeLineCote = htmlNode.ParentNode.ParentNode.NextSibling.NextSibling;
 					string group = HtmlHelper.ConvertToText( htmlNode.ParentNode.Attributes["title"].Value).Trim();
-					var groupViewModel = listMAtchs.FirstOrDefault(mg => mg.GroupName == group);
+					var groupViewModel = listMatchs.FirstOrDefault(mg => mg.GroupName == group);
 					if (groupViewModel == null)
 					{
 						groupViewModel = new GroupViewModel<IMatchViewModel>();
 						groupViewModel.GroupName = group;
-						listMAtchs.Add(groupViewModel);
+						listMatchs.Add(groupViewModel);
 					}
 
 
-					string teamAwayScore = HtmlHelper.ConvertToText(nodlineCote.InnerText).Trim();
+					string teamAwayScore = HtmlHelper.ConvertToText(nodeLineCote.InnerText).Trim();
 					// Splits on " - ": "Lyon - Nice" gives "Lyon" and "Nice", and a team name may
 					// itself contain '-'.
 					string teamHomeName = htmlNode.InnerHtml.Split(new[] { " - " }, StringSplitOptions.None)[0].Trim();
@@ -144,12 +144,11 @@ namespace BetCompare.ViewModel
 					// part of the file name.
 					var sportName = logoUrl.Replace("http://www.coteur.com/images/sport/xicone_", "").Replace(".png.pagespeed.ic.sOVrTPaqNt.png", "");
 					var newMatchViewModel = new MatchViewModel(teamHomeName, teamAwayName, teamAwayScore);
-					FillCotesForMatch(nodlineCote, newMatchViewModel);
+					FillCotesForMatch(nodeLineCote, newMatchViewModel);
 
 					// The FDJ id is five sibling nodes after the odds line.
-					var IDFDJ = nodlineCote.NextSibling.NextSibling.NextSibling.NextSibling.NextSibling.InnerText;
 					//on récupère l'ID FDJ
-					newMatchViewModel.IDFDJ = IDFDJ;
+					newMatchViewModel.IDFDJ = nodeLineCote.NextSibling.NextSibling.NextSibling.NextSibling.NextSibling.InnerText;
 					newMatchViewModel.Time = time;
 					newMatchViewModel.SportName = sportName;
 					newMatchViewModel.SportLogoSourcePath = logoUrl;
@@ -161,7 +160,7 @@ namespace BetCompare.ViewModel
 				}
 
 			}
-			return listMAtchs;
+			return listMatchs;
 		}
 
 		private static string GetProno(HtmlNode node)
@@ -194,14 +193,14 @@ namespace BetCompare.ViewModel
 			try
 			{
 				//on récupère le noeud de la cote domicile pour en ressortir la cote
-				var notacote = HtmlHelper.FindNextSiblingWithAttribute(node, "a", "title", "Cliquez pour plus de détails");
+				var nodeCoteDomicile = HtmlHelper.FindNextSiblingWithAttribute(node, "a", "title", "Cliquez pour plus de détails");
 				// The order matters. AddCotesDomicile creates the single CoteViewModel, and
 				// AddCotesNul and AddCotesExterieur fill that first entry. They return doing
 				// nothing if it is absent.
-				AddCotesDomicile(newMatchViewModel, notacote);
-				var nodeCoteurDetail = notacote.ParentNode.NextSibling.NextSibling;
-				AddCotesNul(newMatchViewModel, nodeCoteurDetail);
-				var nodeCoteExterieur = nodeCoteurDetail.NextSibling.NextSibling;
+				AddCotesDomicile(newMatchViewModel, nodeCoteDomicile);
+				var nodeCoteNul = nodeCoteDomicile.ParentNode.NextSibling.NextSibling;
+				AddCotesNul(newMatchViewModel, nodeCoteNul);
+				var nodeCoteExterieur = nodeCoteNul.NextSibling.NextSibling;
 				AddCotesExterieur(newMatchViewModel, nodeCoteExterieur);
 
 				var ProNode = nodeCoteExterieur.NextSibling.NextSibling.FirstChild;
@@ -301,8 +300,7 @@ namespace BetCompare.ViewModel
 			HtmlNode nodeHtml = nodeProno.ParentNode.ParentNode;
 			HtmlNode htmlNodeParent = HtmlHelper.FindNextElement(nodeHtml.PreviousSibling, "a");
 			string idTitre = htmlNodeParent.Attributes["href"].Value;
-			var urlPageTemp = "http://www.coteur.com/" + idTitre;
-			return urlPageTemp;
+			return "http://www.coteur.com/" + idTitre;
 		}
 
 		private async Task<ObservableCollection<PronosticViewModel>> GetInternalPronos()
@@ -364,12 +362,12 @@ namespace BetCompare.ViewModel
 		private static void FillInfosForEquipes(string matchName, PronosticViewModel prono)
 		{
 			int indexTiret = matchName.IndexOf(" - ");
-			string eqquipeDomicileName = matchName.Substring(0, indexTiret).Trim();
+			string equipeDomicileName = matchName.Substring(0, indexTiret).Trim();
 			// indexTiret + 2 starts on the space after the dash. With "Lyon - Nice", indexTiret is
 			// 4, so the text from index 6 is " Nice", which Trim turns into "Nice".
-			string eqquipeExterieureName = matchName.Substring(indexTiret + 2, matchName.Length - indexTiret - 2).Trim();
-			prono.EquipeDomicile = new EquipeViewModel(eqquipeDomicileName);
-			prono.EquipeExterieure = new EquipeViewModel(eqquipeExterieureName);
+			string equipeExterieureName = matchName.Substring(indexTiret + 2, matchName.Length - indexTiret - 2).Trim();
+			prono.EquipeDomicile = new EquipeViewModel(equipeDomicileName);
+			prono.EquipeExterieure = new EquipeViewModel(equipeExterieureName);
 		}
 
 		private static void FillTitresForProno(PronosticViewModel prono, HtmlNode nodeProno)
@@ -387,12 +385,10 @@ namespace BetCompare.ViewModel
 
 		private static string GetUrlLogoDomicile(HtmlDocument docProno)
 		{
-			var htmlNodes = HtmlHelper.FindSubElementsWithAttribute(docProno.DocumentNode, "img", "width", "100").FirstOrDefault();
-			if (htmlNodes != null)
+			var logoNode = HtmlHelper.FindSubElementsWithAttribute(docProno.DocumentNode, "img", "width", "100").FirstOrDefault();
+			if (logoNode != null)
 			{
-				var getLogo = htmlNodes.GetAttributeValue("src", string.Empty);
-
-				return getLogo;
+				return logoNode.GetAttributeValue("src", string.Empty);
 			}
 			return string.Empty;
 		}
@@ -403,8 +399,8 @@ namespace BetCompare.ViewModel
 			// The away logo is the third 100-wide image, so at least three are required.
 			if (htmlNodes != null && htmlNodes.Count > 2)
 			{
-				var getLogo = htmlNodes[2];
-				var urlLogo = getLogo.GetAttributeValue("src", "");
+				var logoNode = htmlNodes[2];
+				var urlLogo = logoNode.GetAttributeValue("src", "");
 				return urlLogo;
 			}
 			return string.Empty;

@@ -20,7 +20,7 @@ namespace BetCompare.ViewModel
             string url = "http://www.kjamespronos.fr";
 
 
-            ObservableCollection<PronosticViewModel> pronos = await FillSports(url);
+            ObservableCollection<PronosticViewModel> pronos = await FillPronos(url);
 
             return pronos;
         }
@@ -29,10 +29,9 @@ namespace BetCompare.ViewModel
         /// </summary>
         /// <param name="url"></param>
         /// <returns></returns>
-        async private Task<ObservableCollection<PronosticViewModel>> FillSports(string url)
+        async private Task<ObservableCollection<PronosticViewModel>> FillPronos(string url)
         {
-            HtmlDocument doc = null;
-            doc = await HtmlHelper.GetHtmlDocument(url);
+            HtmlDocument doc = await HtmlHelper.GetHtmlDocument(url);
             if (doc != null)
             {
                 try
@@ -94,7 +93,7 @@ namespace BetCompare.ViewModel
         {
             // The result paragraph is expected two siblings after the tip div, since the sibling
             // in between is usually a whitespace text node. If either sibling is missing, the
-            // access throws and FillSports turns that into ErrorMessage.
+            // access throws and FillPronos turns that into ErrorMessage.
             HtmlNode resultatNode = node.NextSibling.NextSibling;
             if (resultatNode.Name == "p")
                 return HtmlHelper.FindSubElements(resultatNode, "img").FirstOrDefault()?.GetAttributeValue("src", "") ?? string.Empty;
@@ -117,8 +116,8 @@ namespace BetCompare.ViewModel
 
         private string GetEquipeExterieure(HtmlNode nodeProno)
         {
-            var equipeDomNode = HtmlHelper.FindSubElementsWithAttribute(nodeProno, "p", "class", "equipe-ext").FirstOrDefault();
-            return equipeDomNode.InnerText;
+            var equipeExtNode = HtmlHelper.FindSubElementsWithAttribute(nodeProno, "p", "class", "equipe-ext").FirstOrDefault();
+            return equipeExtNode.InnerText;
         }
 
         private string GetEquipeDomicile(HtmlNode node)

@@ -13,8 +13,8 @@ namespace BetCompare.ViewModel
 {
     public class SosPronosReader
     {
-        private const string _coteurUrl = "http://www.sospronostics.com/pronostics-sportifs.htm";
-        private HtmlDocument _coteurMainHtmlDocument;
+        private const string _sosUrl = "http://www.sospronostics.com/pronostics-sportifs.htm";
+        private HtmlDocument _sosMainHtmlDocument;
 
         public string ErrorMessage { get; set; }
 
@@ -46,9 +46,9 @@ namespace BetCompare.ViewModel
         {
             // The main page is downloaded only once per reader; later calls reuse the same
             // document, so a new reader is needed to see fresh tips.
-            await RetrieveCoteurMainHtmlDocument();
+            await RetrieveSosMainHtmlDocument();
             
-            if (_coteurMainHtmlDocument != null)
+            if (_sosMainHtmlDocument != null)
             {
                 try
                 {
@@ -73,11 +73,11 @@ namespace BetCompare.ViewModel
             return null;
         }
 
-        private async Task RetrieveCoteurMainHtmlDocument()
+        private async Task RetrieveSosMainHtmlDocument()
         {
-            if (_coteurMainHtmlDocument == null)
+            if (_sosMainHtmlDocument == null)
             {
-                _coteurMainHtmlDocument = await HtmlHelper.GetHtmlDocument(_coteurUrl);
+                _sosMainHtmlDocument = await HtmlHelper.GetHtmlDocument(_sosUrl);
             }
         }
 
@@ -86,7 +86,7 @@ namespace BetCompare.ViewModel
             var result = new ObservableCollection<PronosticViewModel>();
             // Each div with class "pronos-foot" is one match tip; a tip whose team name cannot be
             // found is skipped, so the result can end up empty even when divs were found.
-            var prognosticDivList = HtmlHelper.FindSubElementsWithAttribute(_coteurMainHtmlDocument, "div", "class", "pronos-foot");
+            var prognosticDivList = HtmlHelper.FindSubElementsWithAttribute(_sosMainHtmlDocument, "div", "class", "pronos-foot");
 
             foreach (var nodeProno in prognosticDivList)
             {
@@ -197,18 +197,18 @@ namespace BetCompare.ViewModel
 
         private static string GetMatchName(HtmlNode nodeProno)
         {
-            var nodes = HtmlHelper.FindSubElementsWithAttribute(nodeProno, "a", "class", "fort bleu").FirstOrDefault();
+            var linkNode = HtmlHelper.FindSubElementsWithAttribute(nodeProno, "a", "class", "fort bleu").FirstOrDefault();
             string match = null;
-            if (nodes != null)
+            if (linkNode != null)
             {
-                match = nodes.InnerText;
+                match = linkNode.InnerText;
             }
             else
             {
                 // Falls back to a font element when no link is present; if neither exists the name
                 // stays null and the caller skips the tip.
-                var nodes2 = HtmlHelper.FindSubElementsWithAttribute(nodeProno, "font", "class", "fort bleu").FirstOrDefault();
-                match = nodes2?.InnerText;
+                var fontNode = HtmlHelper.FindSubElementsWithAttribute(nodeProno, "font", "class", "fort bleu").FirstOrDefault();
+                match = fontNode?.InnerText;
             }
             return match;
         }
@@ -218,10 +218,10 @@ namespace BetCompare.ViewModel
             string title = null;
             if (nodeProno != null)
             {
-                var nodes2 = HtmlHelper.FindSubElementsWithAttribute(nodeProno, "strong", "class", "bleu font14").FirstOrDefault();
-                if (nodes2 != null)
+                var titleNode = HtmlHelper.FindSubElementsWithAttribute(nodeProno, "strong", "class", "bleu font14").FirstOrDefault();
+                if (titleNode != null)
                 {
-                    title = nodes2.InnerText;
+                    title = titleNode.InnerText;
                 }
             }
 

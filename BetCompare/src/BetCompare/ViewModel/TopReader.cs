@@ -18,20 +18,20 @@ namespace BetCompare.ViewModel
         public async Task<ObservableCollection<VideoViewModel>> GetVideos()
         {
             string url = "http://goal-best.com/";
-            return await FillPronos(url);
+            return await FillVideos(url);
         }
 
         /// <summary>
         /// Same contract as BuzzReader: null on failure, with ErrorMessage set.
         /// </summary>
-        private async Task<ObservableCollection<VideoViewModel>> FillPronos(string url)
+        private async Task<ObservableCollection<VideoViewModel>> FillVideos(string url)
         {
             try
             {
                 var doc = await HtmlHelper.GetHtmlDocument(url);
                 if (doc != null)
                 {
-                    return FillPronos(doc);
+                    return FillVideos(doc);
                 }
                 ErrorMessage = "Connexion Impossible, vérifiez votre connexion internet. Si le problème persiste, veuillez contacter le support";
             }
@@ -42,7 +42,7 @@ namespace BetCompare.ViewModel
             return null;
         }
 
-        private ObservableCollection<VideoViewModel> FillPronos(HtmlDocument doc)
+        private ObservableCollection<VideoViewModel> FillVideos(HtmlDocument doc)
         {
             ObservableCollection<VideoViewModel> result = new ObservableCollection<VideoViewModel>();
 
@@ -70,9 +70,9 @@ namespace BetCompare.ViewModel
             return titre;
         }
 
-        private static string GetTitre(HtmlNode nodeProno)
+        private static string GetTitre(HtmlNode nodeVideo)
         {
-            HtmlNode titreNode = nodeProno.Descendants("span").FirstOrDefault();
+            HtmlNode titreNode = nodeVideo.Descendants("span").FirstOrDefault();
             if (titreNode != null)
             {
                 return ConvertTitre(titreNode);
@@ -102,10 +102,10 @@ namespace BetCompare.ViewModel
             return titre;
         }
 
-        private static string GetUrl(HtmlNode nodeProno)
+        private static string GetUrl(HtmlNode nodeVideo)
         {
             // Empty when the iframe has no src; throws when there is no iframe.
-            string url = nodeProno.Descendants("iframe").FirstOrDefault().GetAttributeValue("src","");
+            string url = nodeVideo.Descendants("iframe").FirstOrDefault().GetAttributeValue("src","");
             return url;
         }
 
