@@ -19,15 +19,13 @@ namespace BetCompare.ViewModel
 		public async Task<ObservableCollection<MatchViewModel>> GetMatchs()
 		{
 			var url = "http://www.cotes.fr/";
-			var reseau = await FillMatchs(url);
-			return reseau;
+			return await FillMatchs(url);
 		}
 
 		public async Task<ObservableCollection<MatchViewModel>> GetMatchs(ObservableCollection<MatchViewModel> affiches)
 		{
 			var url = "http://www.cotes.fr/";
-			var reseau = await FillMatchs(url, affiches);
-			return reseau;
+			return await FillMatchs(url, affiches);
 		}
 
 		/// <summary>
@@ -39,8 +37,7 @@ namespace BetCompare.ViewModel
 			var rawData = GetMatchs();
 			rawData.Wait();
 
-			var reseau = rawData.Result;
-			return reseau.ToList();
+			return rawData.Result.ToList();
 		}
 
 		/// <summary>

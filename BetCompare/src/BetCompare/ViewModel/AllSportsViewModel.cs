@@ -315,7 +315,6 @@ namespace BetCompare.ViewModel
         {
             IEnumerable<HtmlNode> links = nodeSport.Descendants("a");
             List<string> result = new List<string>();
-            string sportName = string.Empty;
             foreach (HtmlNode linkHtml in links)
             {
                 result.Add(linkHtml.InnerText);
@@ -334,10 +333,10 @@ namespace BetCompare.ViewModel
 
             foreach (SportViewModel sportVM in sportsOld)
             {
-                SportViewModel sportVM2 = new SportViewModel(sportVM);
-                if (sportVM2.Championnats.Count > 0)
+                SportViewModel reloadedSportVM = new SportViewModel(sportVM);
+                if (reloadedSportVM.Championnats.Count > 0)
                 {
-                    this.Sports.Add(sportVM2);
+                    this.Sports.Add(reloadedSportVM);
                 }
             }
         }

@@ -294,8 +294,6 @@ namespace BetCompare.ViewModel
 
             var eventNumber = date;
 
-            var matchName = cheval + "-" + jockey;
-
             ChevalViewModel match = new ChevalViewModel(cheval, jockey, eventNumber, "date", this);
 
             match.LoadCotes(gameList[i]);

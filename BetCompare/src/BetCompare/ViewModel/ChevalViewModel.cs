@@ -421,12 +421,11 @@ namespace BetCompare.ViewModel
         {
             // The bookmaker rows are siblings of the element five levels above the given node.
             var betNode = nodeExterieur.ParentNode.ParentNode.ParentNode.ParentNode.ParentNode;
-            var end = betNode;
 
             List<HtmlNode> result = new List<HtmlNode>();
             // Stepping two siblings at a time skips the text nodes between rows. Collection stops
             // at the first sibling that lacks class "trout" or a title attribute.
-            for (var item = end.NextSibling.NextSibling; item!=null && item.Attributes["class"] != null &&
+            for (var item = betNode.NextSibling.NextSibling; item!=null && item.Attributes["class"] != null &&
                 item.Attributes["class"].Value == "trout" && item.Attributes["title"] !=null; item = item.NextSibling.NextSibling)
             {
                 result.Add(item);
@@ -442,8 +441,7 @@ namespace BetCompare.ViewModel
             int first = logo.IndexOf('-') + 1;
             int last = logo.IndexOf('.');
 
-            var res = logo.Substring(first, last - first);
-            return res;
+            return logo.Substring(first, last - first);
         }
 
         public string ShortDate

@@ -22,7 +22,7 @@ namespace BetCompare.ViewModel
         private EquipeViewModel _equipeExterieure;
         private string _date;
         private ChampionnatViewModel _championnatViewModel;
-        private string _cotes;
+        private string _meilleuresCotes;
 
         public MatchViewModel(string equipeDomicileName, string equipeExterieurName, string date, ChampionnatViewModel championnatViewModel)
             : this(equipeDomicileName, equipeExterieurName, date)
@@ -414,7 +414,7 @@ namespace BetCompare.ViewModel
 
         private double GetPourcentHeightFromNumberOfTiles(int numberOfTiles)
         {
-            double pourcent = 0.5; ;
+            double pourcent = 0.5;
             return pourcent;
         }
 
@@ -429,13 +429,13 @@ namespace BetCompare.ViewModel
         {
             get
             {
-                return _cotes;
+                return _meilleuresCotes;
             }
             set
             {
-                if (_cotes != value)
+                if (_meilleuresCotes != value)
                 {
-                    _cotes = value;
+                    _meilleuresCotes = value;
                     OnPropertyChanged("MeilleuresCotes");
                 }
             }
@@ -540,8 +540,8 @@ namespace BetCompare.ViewModel
                 try
                 {
                     var coteNodeExterieurS = wantedNode[3].InnerHtml;
-                    var htmlCoteExetrieur = HtmlHelper.ConvertToText(coteNodeExterieurS).Trim();
-                    coteExterieur = Convert.ToDouble(htmlCoteExetrieur, CultureInfo.InvariantCulture);
+                    var htmlCoteExterieur = HtmlHelper.ConvertToText(coteNodeExterieurS).Trim();
+                    coteExterieur = Convert.ToDouble(htmlCoteExterieur, CultureInfo.InvariantCulture);
                 }
                 catch
                 {

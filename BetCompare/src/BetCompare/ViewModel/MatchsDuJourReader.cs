@@ -37,8 +37,7 @@ namespace BetCompare.ViewModel
 
         private async Task<ObservableCollection<MatchViewModel>> FillMatchs(string url)
         {
-            HtmlDocument doc = null;
-            doc = await HtmlHelper.GetHtmlDocument(url);
+            HtmlDocument doc = await HtmlHelper.GetHtmlDocument(url);
 
             if (doc != null)
             {

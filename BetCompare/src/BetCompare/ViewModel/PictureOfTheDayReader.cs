@@ -92,8 +92,7 @@ namespace BetCompare.ViewModel
             if (count > 0)
             {
                 // Starts at index, which is initially 1, so the second image is shown first.
-                var url2 = GetImageUrl();
-                return url2;
+                return GetImageUrl();
             }
             return string.Empty;
         }

@@ -65,7 +65,6 @@ namespace BetCompare.ViewModel
 
             while (resultsRemaining > 0)
             {
-                string res = String.Empty;
                 int resultsInPage = 0;
                 string safeString;
 
