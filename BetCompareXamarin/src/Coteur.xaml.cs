@@ -14,12 +14,12 @@ namespace BetCompareXamarin.View
         }
         public async void OnItemSelected(object sender, ItemTappedEventArgs args)
         {
-            PronosticViewModel video = args.Item as PronosticViewModel;
+            PronosticViewModel pronostic = args.Item as PronosticViewModel;
 
-            if (video != null)
+            if (pronostic != null)
             {
-                await video.LoadPronosticText();
-                await Navigation.PushModalAsync(new PronosticPage(video));
+                await pronostic.LoadPronosticText();
+                await Navigation.PushModalAsync(new PronosticPage(pronostic));
 
                 // Since the app is modal now, it won't push back, so we need this hack
                 list.SelectedItem = null;

@@ -14,7 +14,7 @@ namespace BetCompareXamarin.View
 
         public void OnItemSelected(object sender, ItemTappedEventArgs args)
         {
-            IMatchViewModel matche = args.Item as IMatchViewModel;
+            IMatchViewModel match = args.Item as IMatchViewModel;
         }
     }
 }

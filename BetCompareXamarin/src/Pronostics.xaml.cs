@@ -12,11 +12,11 @@ namespace BetCompareXamarin.View
         }
         public  void OnItemSelected(object sender, ItemTappedEventArgs args)
         {
-            PronosticViewModel video = args.Item as PronosticViewModel;
+            PronosticViewModel pronostic = args.Item as PronosticViewModel;
 
-            if (video != null)
+            if (pronostic != null)
             {
-                Navigation.PushModalAsync(new PronosticPage(video));
+                Navigation.PushModalAsync(new PronosticPage(pronostic));
 
                 // Since the app is modal now, it won't push back, so we need this hack
                 list.SelectedItem = null;

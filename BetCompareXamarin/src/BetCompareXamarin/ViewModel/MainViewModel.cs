@@ -208,9 +208,8 @@ namespace BetCompareXamarin.ViewModel
 				// If the reader throws, the current picture is kept and the error is discarded.
 				PictureOfTheDay = _pictureReader.GetNextPictureOfTheDayUrl();
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				string error = ex.Message;
 			}
 		}
 		public void ExecutePreviousCommand(object parameter)
@@ -219,9 +218,8 @@ namespace BetCompareXamarin.ViewModel
 			{
 				PictureOfTheDay = _pictureReader.GetPreviousPictureOfTheDayUrl();
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				string error = ex.Message;
 			}
 		}
 		public async void LoadData()
@@ -325,8 +323,8 @@ namespace BetCompareXamarin.ViewModel
 		}
 		private async Task LoadSos()
 		{
-			SosPronosReader _sosPronosReader = new SosPronosReader();
-			var pronos = await _sosPronosReader.GetPronos();
+			SosPronosReader sosPronosReader = new SosPronosReader();
+			var pronos = await sosPronosReader.GetPronos();
 			if (pronos != null)
 			{
 				this.SosPronos.Clear();
