@@ -14,7 +14,7 @@ namespace BetCompareModel.Html
 		public static async Task<HtmlDocument> GetHtmlDocument(string webpageUrl)
 		{
 			var uri = new Uri(webpageUrl);
-			var webRequest = (System.Net.HttpWebRequest)System.Net.HttpWebRequest.CreateHttp(uri);
+			var webRequest = System.Net.HttpWebRequest.CreateHttp(uri);
 			webRequest.Headers["iso-8859-1"] = "utf-8";
 			// Cleared on every call, so _responseBody only describes the latest request.
 			_responseBody = string.Empty;

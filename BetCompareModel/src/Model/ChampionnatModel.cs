@@ -9,13 +9,13 @@ namespace BetCompareModel.Model
 	public class ChampionnatModel : IChampionnatModel
 	{
 		private string groupName;
-		private string p;
+		private string link;
 		private SportModel sportModel;
 
-		public ChampionnatModel(string groupName, string p, SportModel sportModel)
+		public ChampionnatModel(string groupName, string link, SportModel sportModel)
 		{
 			this.groupName = groupName;
-			this.p = p;
+			this.link = link;
 			this.sportModel = sportModel;
 		}
 

@@ -23,7 +23,7 @@ namespace Zenbetia.MvvmFramework
             // The handler is attached before the item enters the collection, so it already
             // receives changes raised while the collection reacts to the add.
             item.PropertyChanged += propertyChangedEvent;
-            (collection as ICollection<T>).Add(item);
+            collection.Add(item);
         }
 
         public static void AddRange<T>(this ICollection<T> collection,IEnumerable<T> items, PropertyChangedEventHandler propertyChangedEvent) where T : ViewModelBase
