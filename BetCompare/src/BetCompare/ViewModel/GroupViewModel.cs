@@ -86,7 +86,7 @@ namespace BetCompare.ViewModel
 			}
 		}
 
-		#region Imlplementation
+		#region Implementation
 
 		public int Add(object value)
 		{

@@ -1,7 +1,7 @@
 namespace PortableBetCompareViewModel.ViewModel.Enums
 {
     /// <summary>
-    /// Bold is member zero, so an unset field of this type reads as Bold rather than Normal.
+    /// Red is member zero, so an unset field of this type reads as Red rather than Black.
     /// </summary>
     public enum CustomColor
     {

@@ -1,8 +1,7 @@
 namespace PortableBetCompareViewModel.ViewModel.Enums
 {
     /// <summary>
-    /// Vertical is the default value, being member zero, so an unset orientation field reads as
-    /// Vertical.
+    /// Bold is member zero, so an unset field of this type reads as Bold rather than Normal.
     /// </summary>
     public enum CustomFontWeight
     {
