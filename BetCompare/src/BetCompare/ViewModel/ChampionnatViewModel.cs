@@ -43,7 +43,7 @@ namespace BetCompare.ViewModel
 
 
 
-        // Empty constructor needed for derialization
+        // Empty constructor needed for deserialization
 
         public ChampionnatViewModel()
         {

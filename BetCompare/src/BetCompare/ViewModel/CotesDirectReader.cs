@@ -209,7 +209,7 @@ namespace BetCompare.ViewModel
                 }
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 throw;
             }
@@ -278,7 +278,7 @@ namespace BetCompare.ViewModel
                 {
                     cote.CoteNul = Convert.ToDouble(cote_nul, CultureInfo.InvariantCulture);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                 }
             }
